@@ -1,0 +1,10 @@
+namespace Nucleus_GW.CommonDataBase
+{
+    public static class NucleusEnumerators
+    {
+        public enum ReturnCode_Nucleus
+        {
+            Failure
+        }
+    }
+}
