@@ -34,6 +34,11 @@ namespace WrenchEpcScheduler
         /// before use.
         /// </summary>
         private string sLogMessage = "";
+        /// <summary>
+        /// Set by OnPause and OnStop, cleared by OnContinue, so a run still in progress does not
+        /// restart the timer.
+        /// </summary>
+        private bool bTimerStopped = false;
 
 
         #region A_Temp_Variables
@@ -220,6 +225,7 @@ namespace WrenchEpcScheduler
         }
         protected override void OnStop()
         {
+            bTimerStopped = true;
             timer.AutoReset = false;
             timer.Enabled = false;
         }
@@ -229,10 +235,12 @@ namespace WrenchEpcScheduler
         /// </summary>
         protected override void OnPause()
         {
+            bTimerStopped = true;
             timer.Stop();
         }
         protected override void OnContinue()
         {
+            bTimerStopped = false;
             timer.Start();
         }
 
@@ -511,8 +519,8 @@ namespace WrenchEpcScheduler
             try
             {
                 // Checking and creating the source needs rights to the event log registry. If
-                // either call throws, the rest of this method is skipped, timer stays null and
-                // OnStart fails.
+                // either call throws, the catch below passes the exception on and the service
+                // does not start.
                 if (!System.Diagnostics.EventLog.SourceExists("WrenchEpcScheduler_Correspondence"))
                 {
                     System.Diagnostics.EventLog.CreateEventSource("WrenchEpcScheduler_Correspondence", "WrenchCorrespondenceLog");
@@ -543,8 +551,7 @@ namespace WrenchEpcScheduler
                     int t3 = (int)(t2 * 100);
                     // Keep hours under 597, because 597 × 3,600,000 exceeds Int32.MaxValue and the
                     // product wraps to a wrong or negative value. A negative interval makes the
-                    // setter throw. The catch below swallows that, and no Elapsed handler is
-                    // attached.
+                    // setter throw, and the catch below passes that on.
                     int dblValue1 = t1 * iOneHourValue;
                     int dblValue2 = t3 * 60000;
                     int iTotal = dblValue1 + dblValue2;
@@ -555,12 +562,12 @@ namespace WrenchEpcScheduler
                     // A zero, negative, empty or unreadable interval falls back to one hour.
                     timer.Interval = iOneHourValue;
                 }
-                // The handler is attached last, so any exception above leaves a timer that fires
-                // nothing.
                 timer.Elapsed += new System.Timers.ElapsedEventHandler(ServiceTimer_Tick);
             }
             catch (Exception ex)
             {
+                // A service without its timer or handler would never run a task.
+                throw;
             }
         }
         /// <summary>
@@ -577,9 +584,12 @@ namespace WrenchEpcScheduler
 
 
             // CallProcessFunctions catches exceptions from its own body, so this restart is still
-            // reached after a failed run.
-            timer.Enabled = true;
-            timer.Start();
+            // reached after a failed run, unless the service was paused or stopped meanwhile.
+            if (!bTimerStopped)
+            {
+                timer.Enabled = true;
+                timer.Start();
+            }
         }
         /// <summary>
         /// Reads whole hours from SYS_CONFIG. An empty value gives 0 with success, and a fractional

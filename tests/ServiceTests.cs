@@ -96,6 +96,15 @@ namespace WrenchEpcScheduler.Tests
         }
 
         [Fact]
+        public void Start_IntervalTheTimerCannotTake_FailsTheStart()
+        {
+            // 720 hours overflows the milliseconds; the service must not start without a handler.
+            SetInterval("720");
+
+            Assert.ThrowsAny<ArgumentException>(() => new WrenchENTSchedulerService_Correspondence());
+        }
+
+        [Fact]
         public void ScheduledRun_HandsOnOnlyTheFlagsListedForCorrespondence()
         {
             AddProperty("Correspondence", "FETCH_CORR_AUTO");
@@ -133,9 +142,14 @@ namespace WrenchEpcScheduler.Tests
             Assert.True(oTimer.Enabled);
             Call(oService, "OnPause");
             Assert.False(oTimer.Enabled);
+            // A run that was under way at the pause ends without restarting the timer.
+            Call(oService, "ServiceTimer_Tick", null, null);
+            Assert.False(oTimer.Enabled);
             Call(oService, "OnContinue");
             Assert.True(oTimer.Enabled);
             Call(oService, "OnStop");
+            Assert.False(oTimer.Enabled);
+            Call(oService, "ServiceTimer_Tick", null, null);
             Assert.False(oTimer.Enabled);
         }
 
