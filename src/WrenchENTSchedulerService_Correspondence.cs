@@ -546,16 +546,12 @@ namespace WrenchEpcScheduler
                     // while 1.5 gives 1 h 50 min = 6,600,000 ms. Digits past the second decimal
                     // are dropped (1.305 gives 30 min). Minutes are not capped, so 0.75 runs every
                     // 75 minutes.
-                    int t1 = (int)iIntervalInHours;
-                    decimal t2 = iIntervalInHours - t1;
-                    int t3 = (int)(t2 * 100);
+                    int iHours = (int)iIntervalInHours;
+                    int iMinutes = (int)((iIntervalInHours - iHours) * 100);
                     // Keep hours under 597, because 597 × 3,600,000 exceeds Int32.MaxValue and the
                     // product wraps to a wrong or negative value. A negative interval makes the
                     // setter throw, and the catch below passes that on.
-                    int dblValue1 = t1 * iOneHourValue;
-                    int dblValue2 = t3 * 60000;
-                    int iTotal = dblValue1 + dblValue2;
-                    timer.Interval = iTotal;
+                    timer.Interval = iHours * iOneHourValue + iMinutes * 60000;
                 }
                 else
                 {
