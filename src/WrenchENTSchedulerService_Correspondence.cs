@@ -596,14 +596,14 @@ namespace WrenchEpcScheduler
             int iReturn = -1;
             string[] saQuery = new string[1];
             DataSet oDs = new DataSet();
-            SchedulerTools oCTools = new SchedulerTools();
+            SchedulerTools oTools = new SchedulerTools();
 
             try
             {
                 iIntervalInHours = 0;
                 saQuery[0] = "*, SELECT SCHEDULER_INTERVAL  FROM SYS_CONFIG";
 
-                iReturn = oCTools.GetData(saQuery, ref oDs, ref rsErr);
+                iReturn = oTools.GetData(saQuery, ref oDs, ref rsErr);
 
                 if ((iReturn == -1) || (oDs == null) || (oDs.Tables.Count == 0) || (oDs.Tables[0].Rows.Count == 0))
                 {
@@ -634,14 +634,14 @@ namespace WrenchEpcScheduler
             int iReturn = -1;
             string[] saQuery = new string[1];
             DataSet oDs = new DataSet();
-            SchedulerTools oCTools = new SchedulerTools();
+            SchedulerTools oTools = new SchedulerTools();
 
             try
             {
                 iIntervalInHours = 0;
                 saQuery[0] = "*,  select SCHEDULER_INTERVAL from SCHEDULER_TYPE_MASTER where CATEGORY_NAME='Notifications/Alerts' ";
 
-                iReturn = oCTools.GetData(saQuery, ref oDs, ref rsErr);
+                iReturn = oTools.GetData(saQuery, ref oDs, ref rsErr);
 
                 if ((iReturn == -1) || (oDs == null) || (oDs.Tables.Count == 0) || (oDs.Tables[0].Rows.Count == 0))
                 {
