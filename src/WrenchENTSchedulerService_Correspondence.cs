@@ -165,7 +165,7 @@ namespace WrenchEpcScheduler
                                 // their database values. Every other column, e.g.
                                 // PUBLISH_PDF_AUTO, becomes 0 in all rows. Duplicate FIELD_NAME
                                 // rows add nothing.
-                                if (DoDsAuto.Tables[0].Columns[iColCount].ColumnName.ToString() == DoDsSchedProp.Tables[0].Rows[iIsActiveCount]["FIELD_NAME"].ToString())
+                                if (DoDsAuto.Tables[0].Columns[iColCount].ColumnName == DoDsSchedProp.Tables[0].Rows[iIsActiveCount]["FIELD_NAME"].ToString())
                                 {
                                     iMatchFlag = 1;
                                 }
@@ -175,7 +175,7 @@ namespace WrenchEpcScheduler
                             {
                                 for (int i = 0; i < oDsTemp.Tables[0].Rows.Count; i++)
                                 {
-                                    oDsTemp.Tables[0].Rows[i][DoDsAuto.Tables[0].Columns[iColCount].ColumnName.ToString()] = 0;
+                                    oDsTemp.Tables[0].Rows[i][DoDsAuto.Tables[0].Columns[iColCount].ColumnName] = 0;
                                 }
                                 // After AcceptChanges the zeros count as original values and every
                                 // row reports Unchanged.
@@ -481,9 +481,9 @@ namespace WrenchEpcScheduler
                             for (int i = 0; i < oDs.Tables[0].Rows.Count; i++)
                             {
                                 if (sExtOperations.Length == 0)
-                                    sExtOperations = Convert.ToString(oDs.Tables[0].Rows[i]["OPERATION_ID"].ToString());
+                                    sExtOperations = oDs.Tables[0].Rows[i]["OPERATION_ID"].ToString();
                                 else
-                                    sExtOperations = sExtOperations + "," + Convert.ToString(oDs.Tables[0].Rows[i]["OPERATION_ID"].ToString());
+                                    sExtOperations = sExtOperations + "," + oDs.Tables[0].Rows[i]["OPERATION_ID"].ToString();
                             }
                         }
                     }
@@ -492,7 +492,7 @@ namespace WrenchEpcScheduler
                 // The output is assigned only here and only when the list is non-empty. On an
                 // empty list or an exception, the caller's value stays as passed in.
                 if (sExtOperations.Length > 0)
-                    sOpertaions = sExtOperations.ToString();
+                    sOpertaions = sExtOperations;
             }
             catch (Exception ex)
             {
